@@ -21,6 +21,7 @@ namespace seltanex.Tests
             { "waski", Tuple.Create(100, 300, "image/png") },
             { "usuniety", Tuple.Create(161, 81, "image/png") },
             { "inny", Tuple.Create(101, 51, "text/plain") },
+            { "zepsuty", Tuple.Create(0, 0, "image/png") }, //an empty body, not an image
         };
 
         private static void answer(TcpClient client)
@@ -34,7 +35,10 @@ namespace seltanex.Tests
                 {
                 }
                 var body = new MemoryStream();
-                new Bitmap(image.Item1, image.Item2).Save(body, ImageFormat.Png);
+                if (image.Item1 > 0)
+                {
+                    new Bitmap(image.Item1, image.Item2).Save(body, ImageFormat.Png);
+                }
                 var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: " + image.Item3 + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 body.WriteTo(stream);
@@ -48,11 +52,12 @@ namespace seltanex.Tests
             host.Start();
             new Thread(() => { while (true) answer(host.AcceptTcpClient()); }) { IsBackground = true }.Start();
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)host.LocalEndpoint).Port);
-            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "seltanex-" + Guid.NewGuid().ToString("N"))).FullName + "/";
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "seltanex-" + Guid.NewGuid().ToString("N"))).FullName;
 
             var machine = new downloader(100, 50, answers.Keys.ToList());
             Assert.True(machine.change_save_path(folder));
             Thread.Sleep(1000);
+            Assert.True(machine.ThreadWorking.IsAlive);
             machine.die();
             machine.ThreadWorking.Join();
 

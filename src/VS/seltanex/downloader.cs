@@ -51,9 +51,12 @@ namespace seltanex
         //Return all files that were downloaded.
         public String[] get_downloaded_filenames()
         {
-            String[] hey = downloadedFiles.ToArray();
-            downloadedFiles.Clear();
-            return hey;
+            lock (downloadedFiles)
+            {
+                String[] hey = downloadedFiles.ToArray();
+                downloadedFiles.Clear();
+                return hey;
+            }
         }
 
         //Get last search
@@ -154,12 +157,28 @@ namespace seltanex
                                 break;
                         }
                         Stream remoteStream = response.GetResponseStream();
-                        Stream localStream = File.OpenWrite(_path + random + "." + forRandom);
-                        remoteStream.CopyTo(localStream);
-                        localStream.Close();
-                        remoteStream.Close();
+                        Stream localStream = File.OpenWrite(Path.Combine(_path, random + "." + forRandom));
+                        try
+                        {
+                            remoteStream.CopyTo(localStream);
+                        }
+                        finally
+                        {
+                            localStream.Close();
+                            remoteStream.Close();
+                        }
                         bool Delete = false;
-                        Image img = Image.FromFile(_path + random + "." + forRandom);
+                        Image img;
+                        try
+                        {
+                            img = Image.FromFile(Path.Combine(_path, random + "." + forRandom));
+                        }
+                        catch (Exception)
+                        {
+                            //Not an image: drop it and go on with the next name.
+                            File.Delete(Path.Combine(_path, random + "." + forRandom));
+                            break;
+                        }
                         if (img.Width == 161 && img.Height == 81)
                         {
                             Delete = true;
@@ -168,7 +187,10 @@ namespace seltanex
                         {
                             if (img.Width > minWidth && img.Height > minHeight)
                             {
-                                downloadedFiles.Add(random + "." + forRandom);
+                                lock (downloadedFiles)
+                                {
+                                    downloadedFiles.Add(random + "." + forRandom);
+                                }
                             }
                             else
                             {
@@ -180,7 +202,7 @@ namespace seltanex
                         {
                             try
                             {
-                                File.Delete(_path + random + "." + forRandom);
+                                File.Delete(Path.Combine(_path, random + "." + forRandom));
                             }
                             catch
                             {
