@@ -91,7 +91,7 @@ namespace seltanex
                                 {
                                     var localName = AppDomain.CurrentDomain.FriendlyName;
                                     Thread.Sleep(2000);
-                                    File.Copy(localName, updatedExecutable);
+                                    File.Copy(Path.Combine(currentDirectory, localName), updatedExecutable);
                                     var start = new ProcessStartInfo(updatedExecutable) { Arguments = " /update \"" + currentDirectory + @"\" + localName + "\" /step2" };
                                     Process.Start(start);
                                     Environment.Exit(0);

@@ -25,9 +25,10 @@ namespace seltanex.Tests
             return Path.Combine(directory, "seltanex.exe");
         }
 
-        private static Process start(string exe, string arguments, string proxy = null)
+        //Run from the test's folder: the update test's exe lies in another one.
+        private Process start(string exe, string arguments, string proxy = null)
         {
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(exe) };
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = folder };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             if (proxy != null)
             {
