@@ -24,11 +24,11 @@ namespace seltanex
         //Public Methods
 
         //Downloader requires 3 inputs of type integer, integer, List[String]; it starts downloading right away.
-        public downloader(int width, int height, List<String> egzt)
+        public downloader(int width, int height, List<String> extensions)
         {
             minWidth = width;
             minHeight = height;
-            downloadExtensions = egzt;
+            downloadExtensions = extensions;
             
             _threadDie = false;
 
@@ -53,9 +53,9 @@ namespace seltanex
         {
             lock (downloadedFiles)
             {
-                String[] hey = downloadedFiles.ToArray();
+                String[] filenames = downloadedFiles.ToArray();
                 downloadedFiles.Clear();
-                return hey;
+                return filenames;
             }
         }
 
@@ -135,29 +135,29 @@ namespace seltanex
                         {
                             break;
                         }
-                        String forRandom = "";
+                        String extension = "";
                         switch (response.ContentType.ToLower())
                         {
                             case "image/gif":
-                                forRandom = "gif";
+                                extension = "gif";
                                 break;
                             case "image/x-png":
                             case "image/png":
-                                forRandom = "png";
+                                extension = "png";
                                 break;
                             case "image/tiff":
-                                forRandom = "tiff";
+                                extension = "tiff";
                                 break;
                             case "image/x-ms-bmp":
-                                forRandom = "bmp";
+                                extension = "bmp";
                                 break;
                             case "image/jpeg":
                             default:
-                                forRandom = "jpg";
+                                extension = "jpg";
                                 break;
                         }
                         Stream remoteStream = response.GetResponseStream();
-                        Stream localStream = File.OpenWrite(Path.Combine(_path, random + "." + forRandom));
+                        Stream localStream = File.OpenWrite(Path.Combine(_path, random + "." + extension));
                         try
                         {
                             remoteStream.CopyTo(localStream);
@@ -171,12 +171,12 @@ namespace seltanex
                         Image img;
                         try
                         {
-                            img = Image.FromFile(Path.Combine(_path, random + "." + forRandom));
+                            img = Image.FromFile(Path.Combine(_path, random + "." + extension));
                         }
                         catch (Exception)
                         {
                             //Not an image: drop it and go on with the next name.
-                            File.Delete(Path.Combine(_path, random + "." + forRandom));
+                            File.Delete(Path.Combine(_path, random + "." + extension));
                             break;
                         }
                         if (img.Width == 161 && img.Height == 81)
@@ -189,7 +189,7 @@ namespace seltanex
                             {
                                 lock (downloadedFiles)
                                 {
-                                    downloadedFiles.Add(random + "." + forRandom);
+                                    downloadedFiles.Add(random + "." + extension);
                                 }
                             }
                             else
@@ -202,7 +202,7 @@ namespace seltanex
                         {
                             try
                             {
-                                File.Delete(Path.Combine(_path, random + "." + forRandom));
+                                File.Delete(Path.Combine(_path, random + "." + extension));
                             }
                             catch
                             {
